@@ -18,7 +18,7 @@ namespace DriverPulseNative.Tests
         public SoftwareTests()
         {
             // Mono keeps LocalMachine in this folder; CurrentUser stays the user's own store, so the
-            // test's entry there goes under a unique subkey and is removed again in Dispose.
+            // test's entries there go under unique subkeys and are removed again in Dispose.
             string machine = Path.Combine(Path.GetTempPath(), "dp-registry-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(machine);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", machine);
@@ -27,6 +27,7 @@ namespace DriverPulseNative.Tests
         public void Dispose()
         {
             Registry.CurrentUser.DeleteSubKeyTree(Uninstall + @"\" + _userKey, false);
+            Registry.CurrentUser.DeleteSubKeyTree(Uninstall + @"\" + _userKey + "-2", false);
         }
 
         private static void Entry(RegistryKey root, string path, string sub, params object[] nameValues)
@@ -49,27 +50,21 @@ namespace DriverPulseNative.Tests
             Entry(Registry.LocalMachine, Wow, "e", "DisplayName", "Alpha", "InstallDate", "April 2023", "EstimatedSize", "lots");
             Entry(Registry.CurrentUser, Uninstall, _userKey, "DisplayName", "alpha", "Publisher", "User");
             Entry(Registry.CurrentUser, Uninstall, _userKey + "-2", "DisplayName", "Mid", "EstimatedSize", 0);
-            try
-            {
-                var all = SystemInfoCollector.Collect().InstalledSoftware;
-                var mine = all.Where(x => new[] { "zeta tool", "alpha", "mid" }
-                    .Contains(x.DisplayName, StringComparer.OrdinalIgnoreCase)).ToList();
 
-                Assert.DoesNotContain(all, x => x.Publisher == "Blank name" || x.Publisher == "No name");
+            var all = SystemInfoCollector.Collect().InstalledSoftware;
+            var mine = all.Where(x => new[] { "zeta tool", "alpha", "mid" }
+                .Contains(x.DisplayName, StringComparer.OrdinalIgnoreCase)).ToList();
 
-                Assert.Equal(new[] { "Alpha", "Mid", "zeta tool" }, mine.Select(x => x.DisplayName));
-                var zeta = mine[2];
-                Assert.Equal(new[] { "Machine", "1.0", "2023-04-15", "50.0 MB" },
-                             new[] { zeta.Publisher, zeta.Version, zeta.InstallDate, zeta.EstimatedSize });
-                var alpha = mine[0];
-                Assert.Equal(new[] { "Unknown Publisher", "N/A", "April 2023", "N/A" },
-                             new[] { alpha.Publisher, alpha.Version, alpha.InstallDate, alpha.EstimatedSize });
-                Assert.Equal(new[] { "Unknown", "N/A" }, new[] { mine[1].InstallDate, mine[1].EstimatedSize });
-            }
-            finally
-            {
-                Registry.CurrentUser.DeleteSubKeyTree(Uninstall + @"\" + _userKey + "-2", false);
-            }
+            Assert.DoesNotContain(all, x => x.Publisher == "Blank name" || x.Publisher == "No name");
+
+            Assert.Equal(new[] { "Alpha", "Mid", "zeta tool" }, mine.Select(x => x.DisplayName));
+            var zeta = mine[2];
+            Assert.Equal(new[] { "Machine", "1.0", "2023-04-15", "50.0 MB" },
+                         new[] { zeta.Publisher, zeta.Version, zeta.InstallDate, zeta.EstimatedSize });
+            var alpha = mine[0];
+            Assert.Equal(new[] { "Unknown Publisher", "N/A", "April 2023", "N/A" },
+                         new[] { alpha.Publisher, alpha.Version, alpha.InstallDate, alpha.EstimatedSize });
+            Assert.Equal(new[] { "Unknown", "N/A" }, new[] { mine[1].InstallDate, mine[1].EstimatedSize });
         }
     }
 }
