@@ -124,11 +124,11 @@ namespace System.Management
 
     internal static class Repository
     {
-        private static string[] Lines()
+        private static string FilePath()
         {
             string path = Environment.GetEnvironmentVariable("WMI_REPOSITORY");
             if (string.IsNullOrEmpty(path)) throw new InvalidOperationException("WMI_REPOSITORY is not set");
-            return File.ReadAllLines(path);
+            return path;
         }
 
         // The class name of a "[Class]" line, or null for any other line.
@@ -150,7 +150,7 @@ namespace System.Management
         internal static List<KeyValuePair<string, Dictionary<string, string>>> Read()
         {
             List<KeyValuePair<string, Dictionary<string, string>>> instances = new List<KeyValuePair<string, Dictionary<string, string>>>();
-            foreach (string line in Lines())
+            foreach (string line in File.ReadAllLines(FilePath()))
             {
                 string cls = Header(line), value, name = PropertyName(line, out value);
                 if (cls != null)
@@ -165,10 +165,11 @@ namespace System.Management
         // Win32_Printer Default=FALSE; a printer without a Default line gets one.
         internal static void SetDefaultPrinter(int printerIndex)
         {
+            string path = FilePath();
             List<string> output = new List<string>();
             int printer = -1;
             bool inPrinter = false, written = false;
-            foreach (string line in Lines())
+            foreach (string line in File.ReadAllLines(path))
             {
                 string cls = Header(line), value;
                 if (cls != null)
@@ -186,7 +187,7 @@ namespace System.Management
                 output.Add(line);
             }
             if (inPrinter && !written) output.Add(DefaultLine(printer == printerIndex));
-            File.WriteAllLines(Environment.GetEnvironmentVariable("WMI_REPOSITORY"), output);
+            File.WriteAllLines(path, output);
         }
 
         private static string DefaultLine(bool isDefault)
