@@ -293,7 +293,7 @@ namespace DriverPulseNative
             // printers.
             list.Clear();
             foreach (ManagementObject p in QueryWmi(
-                "SELECT Name, DriverName, PortName, Default, WorkOffline, PrinterState FROM Win32_Printer"))
+                "SELECT Name, DriverName, PortName, Default, WorkOffline, PrinterState, JobCountSinceLastReset FROM Win32_Printer"))
             {
                 bool offline = SafeBool(p, "WorkOffline", false);
                 int pState = SafeInt(p, "PrinterState", 0);
@@ -316,7 +316,7 @@ namespace DriverPulseNative
                     PortName   = SafeStr(p, "PortName", "USB/Network"),
                     IsDefault  = SafeBool(p, "Default", false),
                     Status     = status,
-                    JobCount   = SafeInt(p, "JobCount", 0)
+                    JobCount   = SafeInt(p, "JobCountSinceLastReset", 0)
                 });
             }
         }

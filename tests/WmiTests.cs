@@ -138,6 +138,7 @@ PrinterState=5
 Name=Idle
 PrinterState=3
 Default=TRUE
+JobCountSinceLastReset=2
 ");
             List<PrinterItem> list = new List<PrinterItem>();
             SystemInfoCollector.CollectPrinters(list);
@@ -146,6 +147,7 @@ Default=TRUE
             Assert.Equal(new[] { "Offline flag:Offline", "Busy:Printing", "Jammed:Error", "Idle:Ready" },
                          list.Select(p => p.Name + ":" + p.Status));
             Assert.Equal(new[] { false, false, false, true }, list.Select(p => p.IsDefault));
+            Assert.Equal(new[] { 0, 0, 0, 2 }, list.Select(p => p.JobCount));
         }
 
         [Fact]
