@@ -332,12 +332,11 @@ namespace DriverPulseNative
                 string query = "SELECT * FROM Win32_Printer WHERE Name = '" + escapedName + "'";
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
                 {
-                    // Only the first match is made default. A missing match, a null name or any
-                    // exception returns false.
+                    // Only the first match is made default. A missing match, a null name, a nonzero
+                    // return code or any exception returns false.
                     foreach (ManagementObject printer in searcher.Get())
                     {
-                        printer.InvokeMethod("SetDefaultPrinter", null);
-                        return true;
+                        return Convert.ToInt32(printer.InvokeMethod("SetDefaultPrinter", null)) == 0;
                     }
                 }
             }
