@@ -221,7 +221,7 @@ namespace DriverPulseNative
                                     // culture keeps the decimal point.
                                     if (long.TryParse(sizeObj.ToString(), out kb) && kb > 0)
                                     {
-                                        double mb = Math.Round((double)kb / 1024.0, 1);
+                                        double mb = Math.Round(kb / 1024.0, 1);
                                         sizeStr = mb.ToString("0.0", CultureInfo.InvariantCulture) + " MB";
                                     }
                                 }
