@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Management;
-using Microsoft.Win32;
 
 namespace DriverPulseNative
 {
